@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Belravio;
 
 public class CommonData : MonoBehaviour
 {
