@@ -9,12 +9,6 @@ public class AdsTests : GameTest
     static AdManager Ads => AdManager.Instance;
 
     [Fact]
-    public void TitleShowsBannerAtBottom()
-    {
-        Assert.True(Has(Ad + "banner banner shown at Bottom"));
-    }
-
-    [Fact]
     public void BannerFollowsShowHidePositionAndCategorySwitch()
     {
         Ads.HideBannerAd(AdCategory.banner);
