@@ -16,11 +16,6 @@ namespace Belravio
     {
         public static byte[] Encrypt(byte[] data, string key, string iv)
         {
-            if (data == null)
-            {
-                throw new ArgumentNullException(nameof(data));
-            }
-
             using (Aes aes = CreateAes(key))
             {
                 return aes.EncryptCbc(data, DeriveIV(iv), PaddingMode.Zeros);
@@ -29,11 +24,6 @@ namespace Belravio
 
         public static byte[] Decrypt(byte[] data, string key, string iv)
         {
-            if (data == null)
-            {
-                throw new ArgumentNullException(nameof(data));
-            }
-
             using (Aes aes = CreateAes(key))
             {
                 return aes.DecryptCbc(data, DeriveIV(iv), PaddingMode.Zeros);
@@ -44,13 +34,13 @@ namespace Belravio
         {
             Aes aes = Aes.Create();
             aes.KeySize = 256;
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key ?? string.Empty));
+            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(key));
             return aes;
         }
 
         private static byte[] DeriveIV(string iv)
         {
-            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(iv ?? string.Empty));
+            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(iv));
             byte[] result = new byte[16];
             Array.Copy(hash, result, result.Length);
             return result;

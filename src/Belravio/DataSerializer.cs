@@ -25,8 +25,6 @@ namespace Belravio
     {
         private const string Extension = ".json";
 
-        private static readonly object _lock = new object();
-
         /// <summary> 書き込み待ちのデータ </summary>
         private static readonly Dictionary<string, object> _staged = new Dictionary<string, object>();
 
@@ -58,12 +56,9 @@ namespace Belravio
         /// <summary> 保存済み（または書き込み待ち）のデータを取得する。無ければnull </summary>
         public static T GetData<T>(string key) where T : class
         {
-            lock (_lock)
+            if (_staged.TryGetValue(key, out object staged))
             {
-                if (_staged.TryGetValue(key, out object staged))
-                {
-                    return staged as T;
-                }
+                return staged as T;
             }
 
             string path = GetPath(key);
@@ -72,27 +67,13 @@ namespace Belravio
                 return null;
             }
 
-            try
-            {
-                string json = File.ReadAllText(path, Encoding.UTF8);
-                return JsonConvert.DeserializeObject<T>(json, _settings);
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("DataSerializer: could not read " + path);
-                Debug.LogException(e);
-                return null;
-            }
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path, Encoding.UTF8), _settings);
         }
 
         /// <summary> データを書き込み待ちにする。applyImmediatelyなら即書き込む </summary>
         public static void SetData<T>(string key, T data, bool applyImmediately)
         {
-            lock (_lock)
-            {
-                _staged[key] = data;
-            }
-
+            _staged[key] = data;
             if (applyImmediately)
             {
                 Apply(null);
@@ -103,68 +84,29 @@ namespace Belravio
         public static void Apply(Action<bool> callback)
         {
             bool success = true;
-            lock (_lock)
+            foreach (var pair in _staged)
             {
-                var written = new List<string>();
-                foreach (var pair in _staged)
+                try
                 {
-                    try
-                    {
-                        Write(pair.Key, pair.Value);
-                        written.Add(pair.Key);
-                    }
-                    catch (Exception e)
-                    {
-                        success = false;
-                        Debug.LogError("DataSerializer: could not write " + pair.Key);
-                        Debug.LogException(e);
-                    }
+                    File.WriteAllText(GetPath(pair.Key), JsonConvert.SerializeObject(pair.Value, _settings), new UTF8Encoding(false));
                 }
-
-                foreach (string key in written)
+                catch (IOException e)
                 {
-                    _staged.Remove(key);
+                    success = false;
+                    Debug.LogException(e);
                 }
             }
 
+            _staged.Clear();
             if (callback != null)
             {
                 callback(success);
             }
         }
 
-        private static void Write(string key, object data)
-        {
-            string path = GetPath(key);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            string json = JsonConvert.SerializeObject(data, _settings);
-            // Write a temporary file first so a failed write never leaves half a save behind.
-            string temp = path + ".tmp";
-            File.WriteAllText(temp, json, new UTF8Encoding(false));
-            File.Move(temp, path, true);
-        }
-
         private static string GetPath(string key)
         {
-            if (string.IsNullOrEmpty(key))
-            {
-                throw new ArgumentException("key is empty", nameof(key));
-            }
-
-            var name = new StringBuilder(key.Length);
-            char[] invalid = Path.GetInvalidFileNameChars();
-            foreach (char c in key)
-            {
-                name.Append(Array.IndexOf(invalid, c) >= 0 ? '_' : c);
-            }
-
-            string root = Application.persistentDataPath;
-            if (string.IsNullOrEmpty(root))
-            {
-                root = ".";
-            }
-
-            return Path.Combine(root, name + Extension);
+            return Path.Combine(Application.persistentDataPath, key + Extension);
         }
     }
 }

@@ -72,13 +72,7 @@ namespace Belravio
                 {
                     foreach (AppConfig.IAPProductConfig item in config.UnityIAP.Products)
                     {
-                        if (item == null)
-                        {
-                            continue;
-                        }
-
-                        if (!Enum.TryParse(item.Name, false, out IAPProduct product) ||
-                            !Enum.IsDefined(typeof(IAPProduct), product) || string.IsNullOrEmpty(item.ProductId))
+                        if (!Enum.TryParse(item.Name, false, out IAPProduct product))
                         {
                             Debug.LogWarning("IAPManager: unknown product '" + item.Name + "'");
                             continue;
@@ -122,29 +116,10 @@ namespace Belravio
 
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                Type type;
-                try
-                {
-                    type = assembly.GetType(className, false);
-                }
-                catch (Exception)
-                {
-                    continue;
-                }
-
-                if (type == null || type.IsAbstract || !typeof(UnityIAPCallback).IsAssignableFrom(type))
-                {
-                    continue;
-                }
-
-                try
+                Type type = assembly.GetType(className, false);
+                if (type != null && typeof(UnityIAPCallback).IsAssignableFrom(type))
                 {
                     return (UnityIAPCallback)Activator.CreateInstance(type);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    return null;
                 }
             }
 
@@ -172,17 +147,6 @@ namespace Belravio
             if (_module == null || !_products.TryGetValue(product, out AppConfig.IAPProductConfig item))
             {
                 Debug.LogWarning("IAPManager: cannot purchase " + product);
-                if (callback != null)
-                {
-                    callback(product, false);
-                }
-
-                return;
-            }
-
-            if (_pending.ContainsKey(product))
-            {
-                Debug.LogWarning("IAPManager: purchase of " + product + " already in progress");
                 if (callback != null)
                 {
                     callback(product, false);

@@ -31,14 +31,6 @@ namespace Belravio
     {
         /// <summary> 通貨記号付きの価格（例: "¥120"） </summary>
         public string LocalizedPriceString { get; set; }
-
-        public string LocalizedTitle { get; set; }
-
-        public string LocalizedDescription { get; set; }
-
-        public string IsoCurrencyCode { get; set; }
-
-        public decimal LocalizedPrice { get; set; }
     }
 
     /// <summary>

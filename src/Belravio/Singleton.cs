@@ -9,24 +9,20 @@ namespace Belravio
     /// </summary>
     public abstract class Singleton<T> where T : Singleton<T>, new()
     {
-        private static readonly object _lock = new object();
         private static T _instance;
 
         public static T Instance
         {
             get
             {
-                lock (_lock)
+                if (_instance == null)
                 {
-                    if (_instance == null)
-                    {
-                        var instance = new T();
-                        instance.Setup();
-                        _instance = instance;
-                    }
-
-                    return _instance;
+                    var instance = new T();
+                    instance.Setup();
+                    _instance = instance;
                 }
+
+                return _instance;
             }
         }
 
