@@ -73,15 +73,11 @@ public class AdsTests : GameTest
         Assert.Equal(1, Count(Shown));
 
         Wait(20f); // MinIntervalTimeSec is 30
-        StandIn.SetPaused(true);
-        StandIn.SetPaused(false);
-        Wait(1f);
+        ResumeApp();
         Assert.Equal(1, Count(Shown));
 
         Wait(10f);
-        StandIn.SetPaused(true);
-        StandIn.SetPaused(false);
-        Wait(1f);
+        ResumeApp();
         Assert.Equal(2, Count(Shown));
     }
 

@@ -59,6 +59,20 @@ public abstract class GameTest : IDisposable
         StandIn.Run(seconds);
     }
 
+    /// <summary> The app goes to the background and comes back. </summary>
+    protected static void ResumeApp()
+    {
+        StandIn.SetPaused(true);
+        StandIn.SetPaused(false);
+        Wait(0.5f);
+    }
+
+    /// <summary> The save as stored on disk. </summary>
+    protected static CommonData.SaveData Saved()
+    {
+        return Belravio.DataSerializer.GetData<CommonData.SaveData>(ConstantValue.PACKAGE_NAME);
+    }
+
     /// <summary> Presses a button as a player would, then lets one frame pass. </summary>
     protected static void Click(string path)
     {

@@ -6,11 +6,6 @@ using Xunit;
 /// <summary> What the play, menu and shop tests share: the save on disk, the board, the guide hand, the resume ad. </summary>
 public abstract class FlowTest : GameTest
 {
-    protected static CommonData.SaveData Saved()
-    {
-        return DataSerializer.GetData<CommonData.SaveData>(ConstantValue.PACKAGE_NAME);
-    }
-
     /// <summary> The panels of one model (PanelSquare / PanelTriangle) on the board. </summary>
     protected static int Panels(string model)
     {
@@ -36,9 +31,7 @@ public abstract class FlowTest : GameTest
     protected bool ResumeAdShows()
     {
         int before = Count("Interstitial interstitialResume shown");
-        StandIn.SetPaused(true);
-        StandIn.SetPaused(false);
-        Wait(0.2f);
+        ResumeApp();
         return Count("Interstitial interstitialResume shown") > before;
     }
 

@@ -12,7 +12,7 @@ public class SaveDataTests : GameTest
     public void FirstLaunchStoresNewSaveAndLaterLaunchReadsIt()
     {
         Assert.True(Has(Launch + " (day=0)"));
-        Assert.Equal("1.1.2", DataSerializer.GetData<CommonData.SaveData>(ConstantValue.PACKAGE_NAME).firstInstallVersion);
+        Assert.Equal("1.1.2", Saved().firstInstallVersion);
 
         CommonData.saveData.numHint = 3;
         CommonData.saveData.stageCleared[2, 5] = true;
@@ -42,6 +42,6 @@ public class SaveDataTests : GameTest
 
         StandIn.LoadScene("Main");
         Assert.Equal(1, Count(Launch + " (day=3)"));
-        Assert.Equal("1.0.0", DataSerializer.GetData<CommonData.SaveData>(ConstantValue.PACKAGE_NAME).firstInstallVersion);
+        Assert.Equal("1.0.0", Saved().firstInstallVersion);
     }
 }

@@ -7,13 +7,6 @@ public class StartupTests : GameTest
 {
     const string ResumeShown = "event ad_show_interstitial_return";
 
-    static void ResumeApp()
-    {
-        StandIn.SetPaused(true);
-        StandIn.SetPaused(false);
-        Wait(0.5f);
-    }
-
     [Fact]
     public void BootStartsManagersWithSettingsAndHooksResumeInterstitial()
     {

@@ -209,10 +209,6 @@ namespace DG.Tweening
             duration += t.duration;
         }
 
-        internal override void Apply(float progress)
-        {
-        }
-
         internal void Run(float dt)
         {
             foreach (Tween t in steps.Where(t => !t.done))

@@ -67,7 +67,7 @@ namespace UnityEngine
             }
             if (original is Component c)
             {
-                GameObject copy = Cloning.Clone(c.gameObject, out var map);
+                Cloning.Clone(c.gameObject, out var map);
                 return (Object)map[c];
             }
             if (original is Material m)
