@@ -668,7 +668,7 @@ public class GameSceneController : MonoBehaviour {
 		if ( stars == 2 && stepCount - numHint <= 0 ) {
 			starMark[0].SetActive(true);
 			stars++;
-		} else if ( stars == 1 && stepCount - numHint <= 2 ) {
+		} else if ( stars == 1 && stepCount - numHint <= 1 ) {
 			starMark[1].SetActive(true);
 			stars++;
 		}

@@ -178,7 +178,10 @@ public class PlayTests : FlowTest
     public void UndoGivesBackTheStarsLostPastThePar()
     {
         OpenStage(1, 2);
-        WasteMoves(5);
+        WasteMoves(6);
+        Click("Canvas/UIButtons/BtnUndo");
+        Wait(1f);
+        Assert.False(Active("Canvas/Header/StarMark1"));
         Click("Canvas/UIButtons/BtnUndo");
         Wait(1f);
         Assert.True(Active("Canvas/Header/StarMark1"));
