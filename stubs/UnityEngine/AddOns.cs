@@ -28,16 +28,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToList())
@@ -85,8 +75,6 @@ namespace UnityEngine.UI
 
         // Listeners added at run time belong to this button alone: Instantiate gives a copy its own.
         readonly ButtonClickedEvent clicked = new ButtonClickedEvent();
-
-        public bool interactable = true;
 
         public ButtonClickedEvent onClick
         {

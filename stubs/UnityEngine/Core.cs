@@ -330,19 +330,6 @@ namespace UnityEngine
             }
             return StandIn.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            StandIn.StopCoroutines(c => c.owner == this);
-        }
     }
 
     public class YieldInstruction

@@ -147,16 +147,6 @@ namespace UnityEngine
         {
             get { return (float)StandIn.time; }
         }
-
-        public static float deltaTime
-        {
-            get { return StandIn.FrameTime; }
-        }
-
-        public static int frameCount
-        {
-            get { return StandIn.frameCount; }
-        }
     }
 
     public static class Input
@@ -258,7 +248,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly HashSet<string> keywords = new HashSet<string>();
 
         public Material()
         {
@@ -268,13 +257,6 @@ namespace UnityEngine
         {
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
-            keywords = new HashSet<string>(source.keywords);
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
         }
 
         public void SetColor(string propertyName, Color value)
@@ -282,19 +264,8 @@ namespace UnityEngine
             colors[propertyName] = value;
         }
 
-        public Color GetColor(string propertyName)
-        {
-            return colors.TryGetValue(propertyName, out Color c) ? c : Color.white;
-        }
-
         public void EnableKeyword(string keyword)
         {
-            keywords.Add(keyword);
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return keywords.Contains(keyword);
         }
     }
 
@@ -327,11 +298,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        [NonSerialized] public int playCount;
-
         public bool Play()
         {
-            playCount++;
             return true;
         }
     }
@@ -528,7 +496,6 @@ namespace UnityEngine
         public static Color blue { get { return new Color(0, 0, 1); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f); } }
         public static Color white { get { return new Color(1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0); } }
 
         public override string ToString()
         {

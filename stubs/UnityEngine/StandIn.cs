@@ -176,7 +176,7 @@ namespace UnityEngine
         {
             GameObject go = Find(path);
             var button = go == null ? null : go.GetComponent<UI.Button>();
-            if (button == null || !button.isActiveAndEnabled || !button.interactable)
+            if (button == null || !button.isActiveAndEnabled)
             {
                 return false;
             }
