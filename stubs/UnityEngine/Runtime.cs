@@ -247,8 +247,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
         public Material()
         {
         }
@@ -256,12 +254,10 @@ namespace UnityEngine
         public Material(Material source)
         {
             name = source.name;
-            colors = new Dictionary<string, Color>(source.colors);
         }
 
         public void SetColor(string propertyName, Color value)
         {
-            colors[propertyName] = value;
         }
 
         public void EnableKeyword(string keyword)
