@@ -1,6 +1,7 @@
 using UnityEngine;
 using Belravio;
 using System;
+using System.Collections;
 
 public class AppInitializer
 {
@@ -45,6 +46,8 @@ public class AppInitializer
             if (time.TotalMinutes < 2)
             {
                 AdManager.Instance.DisableAds(categories);
+                // 無効の間は開かないので、表示間隔が過ぎたら有効に戻す
+                AdManager.Instance.StartCoroutine(enableAdsLater(categories));
             }
             else
             {
@@ -56,5 +59,14 @@ public class AppInitializer
             Debug.Log("Interstitial-resume open");
             CommonData.timeInterstitial = DateTime.Now;
         };
+    }
+
+    static IEnumerator enableAdsLater(AdCategory[] categories)
+    {
+        yield return new WaitForSecondsRealtime(2 * 60);
+        if (!CommonData.saveData.adRemoved)
+        {
+            AdManager.Instance.EnableAds(categories);
+        }
     }
 }

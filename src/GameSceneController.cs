@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using DG.Tweening;
 using TMPro;
 using UnityEngine.Events;
@@ -163,7 +164,7 @@ public class GameSceneController : MonoBehaviour {
 			} else if ( i >= 1 && i <= numColor ) {
 				if ( strings.Count() < 3 ) {
 				}
-				colorArray[i-1] = new Color( float.Parse( strings[0] ), float.Parse( strings[1] ), float.Parse( strings[2] ) );
+				colorArray[i-1] = new Color( float.Parse( strings[0], CultureInfo.InvariantCulture ), float.Parse( strings[1], CultureInfo.InvariantCulture ), float.Parse( strings[2], CultureInfo.InvariantCulture ) );
 				
 			} else if ( i > numColor && i <= numColor+ConstantValue.GAMEBOARD_ROW ) {
 				if ( strings.Count() < ConstantValue.GAMEBOARD_COL ) {
@@ -795,6 +796,7 @@ public class GameSceneController : MonoBehaviour {
 			focusHand.SetActive (true);
 			focusHand.transform.localPosition = colorButton[hintList[i].colorIdx].transform.localPosition;
 			
+			focusHand.GetComponent<Button>().onClick.RemoveAllListeners ();
 			focusHand.GetComponent<Button>().onClick.AddListener (() => pushFocusButton());
 			StartCoroutine(animFinger());
 			
@@ -1484,7 +1486,8 @@ public class GameSceneController : MonoBehaviour {
 				   AdManager.Instance.IsInterstitialAdLoaded(AdCategory.interstitialNext)
 				){
 				string stage = ConstantValue.PACKNAMES[CommonData.saveData.currentPack] + CommonData.saveData.currentStage;
-				AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication += ( category ) =>
+				Action<AdCategory> clicked = null;
+				AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication += clicked = ( category ) =>
 				{
 					var leaveParam = new AnalyticsParameter[2];
 					leaveParam[0] = new AnalyticsParameter (ConstantValue.FBPARAM_DAY,  "" + CommonData.day);
@@ -1500,6 +1503,7 @@ public class GameSceneController : MonoBehaviour {
 				AdCategory.interstitialNext,
 					( category, isShown ) => 
 					{
+					AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication -= clicked;
 					CommonData.timeInterstitial = DateTime.Now;
 					loadGameScene();
 				});
@@ -1515,7 +1519,7 @@ public class GameSceneController : MonoBehaviour {
 		
 		Vector3 loc = reviewDialog.transform.localPosition;
 		
-		reviewDialog.GetComponent<Transform>().DOMoveY(loc.y+1900f, 0.8f).SetEase(Ease.OutQuint);
+		reviewDialog.GetComponent<Transform>().DOLocalMoveY(loc.y+1900f, 0.8f).SetEase(Ease.OutQuint);
 		
 		Color color = shade.GetComponent<Image>().color;
 		shade.GetComponent<Image>().color = new Color(color.r,color.g,color.b,color.a);

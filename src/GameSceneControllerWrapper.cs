@@ -46,6 +46,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
     public static bool canTouchPanelLarge = true;
     public static bool navigating;
     public static DateTime startTime;
+    private Action<AdCategory> bannerClicked;
 
     // Start is called before the first frame update
     private IEnumerator Start()
@@ -86,7 +87,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                 // When the banner takes the player out of the app, an ad-click event is logged
                 // with the day. The handler reuses the captured param variable.
                 ManagerBase<AdManager>.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication +=
-                    (x) =>
+                    bannerClicked = (x) =>
                     {
                         param = new[]
                         {
@@ -105,6 +106,11 @@ public class GameSceneControllerWrapper : MonoBehaviour
 
         // Yields once so Start runs as a coroutine; everything above happens in the first frame.
         yield return null;
+    }
+
+    private void OnDestroy()
+    {
+        ManagerBase<AdManager>.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
     }
 
     // Update is called once per frame
@@ -198,9 +204,10 @@ public class GameSceneControllerWrapper : MonoBehaviour
                         var stage = ConstantValue.PACKNAMES[(int)CommonData.saveData.currentPack] +
                                     CommonData.saveData.currentStage;
                         // Logs an ad-click event for this stage if the interstitial takes the
-                        // player out of the app.
+                        // player out of the app; the close callback takes the handler off again.
+                        Action<AdCategory> clicked = null;
                         ManagerBase<AdManager>.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
-                            .OnAdLeavingApplication +=
+                            .OnAdLeavingApplication += clicked =
                             (x) =>
                             {
                                 var param =
@@ -230,6 +237,8 @@ public class GameSceneControllerWrapper : MonoBehaviour
                         ManagerBase<AdManager>.Instance.ShowInterstitial(AdCategory.interstitialNext,
                             (category, isShown) =>
                             {
+                                ManagerBase<AdManager>.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
+                                    .OnAdLeavingApplication -= clicked;
                                 // Interstitialを閉じたらタイマーを更新
                                 CommonData.timeInterstitial = DateTime.Now;
                                 gameSceneController.loadGameScene();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,6 +52,7 @@ public class MainSceneController : MonoBehaviour
     int index;
     Color[] loopColor = { new Color(173f / 255f, 216f / 255f, 230f / 255f), new Color(255f / 255f, 248f / 255f, 220f / 255f), new Color(0, 52f / 255f, 102f / 255f) };
     Color[] sideColor = { Color.red, Color.blue, Color.yellow };
+    Action<Belravio.AdCategory> bannerClicked;
 
     // Start is called before the first frame update
     public IEnumerator Start()
@@ -83,7 +85,7 @@ public class MainSceneController : MonoBehaviour
         {
             Belravio.ManagerBase<Belravio.AdManager>.Instance.SetBannerAdPosition(Belravio.AdCategory.banner, Belravio.BannerAdPosition.Bottom);
 
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.GetBannerAdListener(Belravio.AdCategory.banner).OnAdLeavingApplication += delegate (Belravio.AdCategory category)
+            Belravio.ManagerBase<Belravio.AdManager>.Instance.GetBannerAdListener(Belravio.AdCategory.banner).OnAdLeavingApplication += bannerClicked = delegate (Belravio.AdCategory category)
             {
                 Debug.Log("Banner clicked");
                 Belravio.ManagerBase<Belravio.AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_BN, new Belravio.AnalyticsParameter(ConstantValue.FBPARAM_DAY, CommonData.day + ""));
@@ -158,6 +160,11 @@ public class MainSceneController : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        Belravio.ManagerBase<Belravio.AdManager>.Instance.GetBannerAdListener(Belravio.AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
+    }
+
     public void loadInitialAnimationData(bool animOn, int idx)
     {
         int colorArraySize = 0;
@@ -177,7 +184,7 @@ public class MainSceneController : MonoBehaviour
             else if (i >= 1 && i <= colorArraySize)
             {
 
-                colorArray[i - 1] = new Color(float.Parse(inner_elems[0]), float.Parse(inner_elems[1]), float.Parse(inner_elems[2]));
+                colorArray[i - 1] = new Color(float.Parse(inner_elems[0], CultureInfo.InvariantCulture), float.Parse(inner_elems[1], CultureInfo.InvariantCulture), float.Parse(inner_elems[2], CultureInfo.InvariantCulture));
             }
             else if (i > colorArraySize && i <= colorArraySize + ConstantValue.GAMEBOARD_ROW)
             {

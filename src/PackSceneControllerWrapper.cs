@@ -5,13 +5,14 @@ using Belravio;
 //パックシーンを管理します
 public class PackSceneControllerWrapper : MonoBehaviour {
     [SerializeField] PackSceneController packSceneController;  //パックシーンコントローラ
+    System.Action<AdCategory> bannerClicked;  //バナーのクリック時処理
 
     // Use this for initialization
     IEnumerator Start () {
         //広告
         if(!CommonData.saveData.adRemoved){
             AdManager.Instance.SetBannerAdPosition(AdCategory.banner, BannerAdPosition.Bottom);
-            AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication += (AdCategory category) =>
+            AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication += bannerClicked = (AdCategory category) =>
             {
                 //Analytics送信
                 Debug.Log("Banner clicked");
@@ -26,6 +27,11 @@ public class PackSceneControllerWrapper : MonoBehaviour {
         //パックボタンの初期化
         packSceneController.putPackButtons();
         yield return null;
+    }
+
+    void OnDestroy(){
+        //シーンが終わったらバナーのクリック時処理を外す
+        AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
     }
 	
     //Pushボタンが押された時の処理

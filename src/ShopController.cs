@@ -297,7 +297,8 @@ public class ShopController : MonoBehaviour {
                                 //analytics
                                 var stage = ConstantValue.PACKNAMES[CommonData.saveData.currentPack]+CommonData.saveData.currentStage;
                                 //広告表示時Analytics送信
-                                AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication += (AdCategory category) =>
+                                System.Action<AdCategory> clicked = null;
+                                AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication += clicked = (AdCategory category) =>
                                 {
                                     //Analytics送信
                                     Debug.Log("Interstitial clicked");
@@ -317,6 +318,8 @@ public class ShopController : MonoBehaviour {
                                 AdManager.Instance.ShowInterstitial(AdCategory.interstitialNext, (category, isShown) =>
                                 {
                                     Debug.Log(" -4");
+                                    //クリック時処理を外す
+                                    AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext).OnAdLeavingApplication -= clicked;
                                     //広告タイミング初期化
                                     CommonData.timeInterstitial = System.DateTime.Now;
                                     gameSceneController.loadGameScene();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Belravio;
 using UnityEngine;
@@ -66,6 +67,15 @@ public class PlayTests : FlowTest
         Assert.Equal("3", Text("Canvas/Header/TotalCount"));
         Assert.Equal("10", Text("Canvas/UIButtons/BtnHint/HintLabel"));
         NoFault();
+    }
+
+    [Fact]
+    public void StageColoursAreReadWithADecimalPointWhateverTheLocale()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // "0.945" reads as 945 there
+        OpenStage(0, 2);
+        Assert.Equal(new Color(0.945f, 0.769f, 0.059f),
+            Find("Canvas/ColorButtonBase/ColorButton0/inCircle").GetComponent<UnityEngine.UI.Image>().color);
     }
 
     [Fact]

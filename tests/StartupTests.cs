@@ -26,7 +26,7 @@ public class StartupTests : GameTest
     }
 
     [Fact]
-    public void ResumeInterstitialOpeningWithinTwoMinutesOfTheLastDisablesTheNext()
+    public void ResumeInterstitialOpeningWithinTwoMinutesOfTheLastTurnsItOffForTwoMinutes()
     {
         CommonData.timeInterstitial = DateTime.Now - TimeSpan.FromMinutes(3);
         ResumeApp();
@@ -40,6 +40,10 @@ public class StartupTests : GameTest
         Wait(31f);
         ResumeApp();
         Assert.Equal(2, Count(ResumeShown));
+
+        Wait(90f);
+        ResumeApp();
+        Assert.Equal(3, Count(ResumeShown));
     }
 
     [Fact]

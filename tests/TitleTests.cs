@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -40,6 +41,15 @@ public class TitleTests : FlowTest
         Click("Canvas/ShopDialog(Clone)/Button");
         Click("Canvas/BtnPlay");
         Assert.Equal(("Game", 0, 0), (StandIn.ActiveScene, CommonData.saveData.currentPack, CommonData.saveData.currentStage));
+        NoFault();
+    }
+
+    [Fact]
+    public void TitleBoardsAreReadWithADecimalPointWhateverTheLocale()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR"); // "0.906" does not read there
+        Wait(5f);
+        Assert.Equal(BoardPanels(1), OnBoard());
         NoFault();
     }
 

@@ -62,6 +62,7 @@ namespace RecommendApp
                         Debug.LogError(e);
                     }
                 }
+                request.Dispose();
                 if (isContinuation)
                 {
                     yield return new WaitForSeconds(1f);

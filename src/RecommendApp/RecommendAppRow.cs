@@ -63,6 +63,7 @@ namespace RecommendApp
                 yield return request.Send();
                 if (request.isHttpError || request.isNetworkError || request.responseCode != 200)
                 {
+                    request.Dispose();
                     yield return new WaitForSeconds(1f);
                     continue;
                 }
@@ -70,6 +71,7 @@ namespace RecommendApp
 
                 var texture = downloadTexture.texture;
                 iconImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 1f);
+                request.Dispose();
 
                 isContinuation = false;
             }

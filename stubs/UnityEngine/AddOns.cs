@@ -28,6 +28,11 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToList())
@@ -270,11 +275,6 @@ namespace DG.Tweening
         {
             return DOTween.Play(new Tweener(target, () => target.position.x, v => target.position = new Vector3(v, target.position.y, target.position.z), endValue, duration));
         }
-
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
-        {
-            return DOTween.Play(new Tweener(target, () => target.position.y, v => target.position = new Vector3(target.position.x, v, target.position.z), endValue, duration));
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -402,7 +402,7 @@ namespace UnityEngine.Networking
     /// A real HTTP GET. The environment setting WEB_REQUEST_HOST (host:port) sends every request to
     /// that server on this machine instead of the URL's own host, over plain HTTP.
     /// </summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
@@ -443,6 +443,12 @@ namespace UnityEngine.Networking
                 error = e.Message;
             }
             return new UnityWebRequestAsyncOperation { isDone = true };
+        }
+
+        /// <summary> Releases the downloaded data; the response is read before this. </summary>
+        public void Dispose()
+        {
+            downloadHandler.received = null;
         }
     }
 }

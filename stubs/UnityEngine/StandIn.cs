@@ -2,7 +2,7 @@
  * The engine stand-in's own frame loop and host calls (not Unity API): the start program and the
  * tests use it to register scene builders, load scenes, step frames on a simulated clock, touch a
  * world point, click a button by path, and pause or resume the app. Per frame, as in Unity: pending
- * Start calls, Update, coroutines, tweens, then deferred Destroy and a requested scene load.
+ * Start calls, Update, coroutines, tweens, then deferred Destroy (OnDestroy) and a requested scene load.
  */
 using System;
 using System.Collections;
@@ -350,6 +350,10 @@ namespace UnityEngine
                 go.transform.parent.children.Remove(go.transform);
             }
             RemoveRoot(go);
+            foreach (MonoBehaviour b in tree.SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.awoken).ToList())
+            {
+                Send(b, "OnDestroy");
+            }
             foreach (GameObject g in tree)
             {
                 g.destroyed = true;
@@ -424,6 +428,9 @@ namespace UnityEngine
                 case WaitForSeconds w:
                     double due = time + w.seconds;
                     return () => time >= due - 1e-6;
+                case WaitForSecondsRealtime r:
+                    // The simulated clock is the only clock: real time runs as game time does.
+                    return Until(new WaitForSeconds(r.seconds));
                 case Coroutine other:
                     return () => other.done;
                 case AsyncOperation op:
