@@ -1419,10 +1419,10 @@ public class GameSceneController : MonoBehaviour {
 		reviewDialog.transform.Find("DialogOKButton").GetComponent<Button>().onClick.AddListener (() => gameSceneControllerWrapper.pushReview());
 		reviewDialog.transform.Find("DialogCloseButton").GetComponent<Button>().onClick.AddListener (() => gameSceneControllerWrapper.pushCloseReviewDialog());
 
-		reviewDialog.transform.Find("DialogTitle").GetComponent<TextMeshProUGUI>().text = Singleton<LocalizationManager>.Instance.GetText ("review_dialog_title");
-		reviewDialog.transform.Find("DialogComment").GetComponent<Text>().text = Singleton<LocalizationManager>.Instance.GetText ("review_dialog_text");
-		reviewDialog.transform.Find("DialogOKButton").GetComponentInChildren<Text>().text = Singleton<LocalizationManager>.Instance.GetText ("review_dialog_button_ok");
-		reviewDialog.transform.Find("DialogCloseButton").GetComponentInChildren<Text>().text = Singleton<LocalizationManager>.Instance.GetText ("review_dialog_button_close");
+		reviewDialog.transform.Find("DialogTitle").GetComponent<TextMeshProUGUI>().text = LocalizationManager.Instance.GetText ("review_dialog_title");
+		reviewDialog.transform.Find("DialogComment").GetComponent<Text>().text = LocalizationManager.Instance.GetText ("review_dialog_text");
+		reviewDialog.transform.Find("DialogOKButton").GetComponentInChildren<Text>().text = LocalizationManager.Instance.GetText ("review_dialog_button_ok");
+		reviewDialog.transform.Find("DialogCloseButton").GetComponentInChildren<Text>().text = LocalizationManager.Instance.GetText ("review_dialog_button_close");
 
 		reviewDialog.SetActive(true);
 		
@@ -1452,7 +1452,7 @@ public class GameSceneController : MonoBehaviour {
         {
 			if (CommonData.saveData.currentStage == 0 || CommonData.saveData.currentStage == 1)
 			{
-				tutorialMessage.GetComponentInChildren<Text>().text = Singleton<LocalizationManager>.Instance.GetText("tutorial_dialog_text1");
+				tutorialMessage.GetComponentInChildren<Text>().text = LocalizationManager.Instance.GetText("tutorial_dialog_text1");
 				tutorialMessage.SetActive(true);
 			}
 		}

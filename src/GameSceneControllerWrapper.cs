@@ -69,7 +69,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
         };
         // The stage is logged as the pack's name with the stage number appended, e.g. stage 4 of a
         // pack logs that pack's name followed by 4.
-        ManagerBase<AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_PLAYSTAGE, param);
+        AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_PLAYSTAGE, param);
 
         // バナー
         if (CommonData.saveData.adRemoved == false)
@@ -79,14 +79,14 @@ public class GameSceneControllerWrapper : MonoBehaviour
             if (CommonData.saveData.currentPack == 0 &&
                 (CommonData.saveData.currentStage == 0 || CommonData.saveData.currentStage == 1))
             {
-                ManagerBase<AdManager>.Instance.HideBannerAd(AdCategory.banner);
+                AdManager.Instance.HideBannerAd(AdCategory.banner);
             }
             else
             {
-                ManagerBase<AdManager>.Instance.SetBannerAdPosition(AdCategory.banner, BannerAdPosition.Bottom);
+                AdManager.Instance.SetBannerAdPosition(AdCategory.banner, BannerAdPosition.Bottom);
                 // When the banner takes the player out of the app, an ad-click event is logged
                 // with the day. The handler reuses the captured param variable.
-                ManagerBase<AdManager>.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication +=
+                AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication +=
                     bannerClicked = (x) =>
                     {
                         param = new[]
@@ -94,14 +94,14 @@ public class GameSceneControllerWrapper : MonoBehaviour
                             new AnalyticsParameter(ConstantValue.FBPARAM_DAY,
                                 String.Empty + CommonData.day)
                         };
-                        ManagerBase<AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_BN, param);
+                        AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_BN, param);
                     };
-                ManagerBase<AdManager>.Instance.ShowBannerAd(AdCategory.banner);
+                AdManager.Instance.ShowBannerAd(AdCategory.banner);
             }
         }
         else
         {
-            ManagerBase<AdManager>.Instance.HideBannerAd(AdCategory.banner);
+            AdManager.Instance.HideBannerAd(AdCategory.banner);
         }
 
         // Yields once so Start runs as a coroutine; everything above happens in the first frame.
@@ -110,7 +110,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
 
     private void OnDestroy()
     {
-        ManagerBase<AdManager>.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
+        AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
     }
 
     // Update is called once per frame
@@ -194,7 +194,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                 // since the last one closed: if it closed 90 seconds ago, TotalMinutes is 1.5 and
                 // the scene loads at once.
                 if (ts.TotalMinutes >= 2 &&
-                    ManagerBase<AdManager>.Instance.IsInterstitialAdLoaded(AdCategory.interstitialNext))
+                    AdManager.Instance.IsInterstitialAdLoaded(AdCategory.interstitialNext))
                 {
                     // Stages 0 to 3 of pack 0 never get this interstitial; stage 4 of pack 0, or
                     // any stage in another pack, does.
@@ -206,7 +206,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                         // Logs an ad-click event for this stage if the interstitial takes the
                         // player out of the app; the close callback takes the handler off again.
                         Action<AdCategory> clicked = null;
-                        ManagerBase<AdManager>.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
+                        AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
                             .OnAdLeavingApplication += clicked =
                             (x) =>
                             {
@@ -219,7 +219,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                                         new AnalyticsParameter(
                                             ConstantValue.FBPARAM_STAGE, stage),
                                     };
-                                ManagerBase<AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_INST_CL,
+                                AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_INST_CL,
                                     param);
                             };
                         var param0 =
@@ -230,14 +230,14 @@ public class GameSceneControllerWrapper : MonoBehaviour
                                 new AnalyticsParameter(ConstantValue.FBPARAM_STAGE,
                                     stage),
                             };
-                        ManagerBase<AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_ADSW_INST_CL, param0);
+                        AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADSW_INST_CL, param0);
                         // Scene loading waits for the close callback, so the return below stops
                         // the scene from also loading straight away. Resetting the timer on close
                         // starts the next 2-minute wait.
-                        ManagerBase<AdManager>.Instance.ShowInterstitial(AdCategory.interstitialNext,
+                        AdManager.Instance.ShowInterstitial(AdCategory.interstitialNext,
                             (category, isShown) =>
                             {
-                                ManagerBase<AdManager>.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
+                                AdManager.Instance.GetInterstitialAdListener(AdCategory.interstitialNext)
                                     .OnAdLeavingApplication -= clicked;
                                 // Interstitialを閉じたらタイマーを更新
                                 CommonData.timeInterstitial = DateTime.Now;
@@ -354,7 +354,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                 new AnalyticsParameter(ConstantValue.FBPARAM_STAGE,
                     ConstantValue.PACKNAMES[(int)CommonData.saveData.currentPack] + CommonData.saveData.currentStage),
             };
-            ManagerBase<AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_USEHINT, param);
+            AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_USEHINT, param);
         }
         else
         {

@@ -43,12 +43,12 @@ public class IAPCallback : UnityIAPCallback
                     // and the resume interstitial are disabled here.
                     CommonData.saveData.adRemoved = true;
                     CommonData.Save();
-                    ManagerBase<AdManager>.Instance.HideBannerAd(AdCategory.banner);
+                    AdManager.Instance.HideBannerAd(AdCategory.banner);
                     AdCategory[] list =
                     {
                         AdCategory.interstitialResume
                     };
-                    ManagerBase<AdManager>.Instance.DisableAds(list);
+                    AdManager.Instance.DisableAds(list);
                     break;
             }
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Belravio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -52,7 +53,7 @@ public class MainSceneController : MonoBehaviour
     int index;
     Color[] loopColor = { new Color(173f / 255f, 216f / 255f, 230f / 255f), new Color(255f / 255f, 248f / 255f, 220f / 255f), new Color(0, 52f / 255f, 102f / 255f) };
     Color[] sideColor = { Color.red, Color.blue, Color.yellow };
-    Action<Belravio.AdCategory> bannerClicked;
+    Action<AdCategory> bannerClicked;
 
     // Start is called before the first frame update
     public IEnumerator Start()
@@ -83,22 +84,22 @@ public class MainSceneController : MonoBehaviour
        
         if (!CommonData.saveData.adRemoved)
         {
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.SetBannerAdPosition(Belravio.AdCategory.banner, Belravio.BannerAdPosition.Bottom);
+            AdManager.Instance.SetBannerAdPosition(AdCategory.banner, BannerAdPosition.Bottom);
 
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.GetBannerAdListener(Belravio.AdCategory.banner).OnAdLeavingApplication += bannerClicked = delegate (Belravio.AdCategory category)
+            AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication += bannerClicked = delegate (AdCategory category)
             {
                 Debug.Log("Banner clicked");
-                Belravio.ManagerBase<Belravio.AnalyticsManager>.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_BN, new Belravio.AnalyticsParameter(ConstantValue.FBPARAM_DAY, CommonData.day + ""));
+                AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_BN, new AnalyticsParameter(ConstantValue.FBPARAM_DAY, CommonData.day + ""));
 
             };
         
 
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.ShowBannerAd(Belravio.AdCategory.banner);
+            AdManager.Instance.ShowBannerAd(AdCategory.banner);
 
         }
         else
         {
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.HideBannerAd(Belravio.AdCategory.banner);
+            AdManager.Instance.HideBannerAd(AdCategory.banner);
         }
 
         int width = 18;
@@ -162,7 +163,7 @@ public class MainSceneController : MonoBehaviour
 
     void OnDestroy()
     {
-        Belravio.ManagerBase<Belravio.AdManager>.Instance.GetBannerAdListener(Belravio.AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
+        AdManager.Instance.GetBannerAdListener(AdCategory.banner).OnAdLeavingApplication -= bannerClicked;
     }
 
     public void loadInitialAnimationData(bool animOn, int idx)

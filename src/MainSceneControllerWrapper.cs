@@ -1,3 +1,4 @@
+using Belravio;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -20,10 +21,10 @@ public class MainSceneControllerWrapper : MonoBehaviour
 
         if (CommonData.saveData.adRemoved)
         {
-            Belravio.AdCategory[] adCategoryArray = {
-                Belravio.AdCategory.interstitialResume,
+            AdCategory[] adCategoryArray = {
+                AdCategory.interstitialResume,
             };
-            Belravio.ManagerBase<Belravio.AdManager>.Instance.DisableAds(adCategoryArray);
+            AdManager.Instance.DisableAds(adCategoryArray);
         }
 
         

@@ -22,7 +22,7 @@ public class ShopController : MonoBehaviour {
 	public void openShop()
     {
         //広告を無効に
-        Belravio.AdCategory[] notUseAdsCategorys={AdCategory.interstitialResume};
+        AdCategory[] notUseAdsCategorys={AdCategory.interstitialResume};
         AdManager.Instance.DisableAds(notUseAdsCategorys);
 
         //ゲームボードを無効に
@@ -92,7 +92,7 @@ public class ShopController : MonoBehaviour {
     void closeShop()
     {
         //広告を有効に戻す
-        Belravio.AdCategory[] notUseAdsCategorys={AdCategory.interstitialResume};
+        AdCategory[] notUseAdsCategorys={AdCategory.interstitialResume};
         AdManager.Instance.EnableAds(notUseAdsCategorys);
 
         Debug.Log("closeShop");
@@ -172,9 +172,9 @@ public class ShopController : MonoBehaviour {
     public void showHintBuyDialog(int hintnum) {
         CommonData.saveData.numHint += hintnum;
         CommonData.Save();
-		string msg  = string.Format(Singleton<LocalizationManager>.Instance.GetText("hintbuy_dialog_text"),hintnum);
-		string title = Singleton<LocalizationManager>.Instance.GetText("hintbuy_dialog_title");
-        string btn = Singleton<LocalizationManager>.Instance.GetText("hintbuy_dialog_button_ok");
+		string msg  = string.Format(LocalizationManager.Instance.GetText("hintbuy_dialog_text"),hintnum);
+		string title = LocalizationManager.Instance.GetText("hintbuy_dialog_title");
+        string btn = LocalizationManager.Instance.GetText("hintbuy_dialog_button_ok");
 
 		StartCoroutine(showDialogTemplate( title, msg, btn ) );
 		
@@ -184,9 +184,9 @@ public class ShopController : MonoBehaviour {
 	public void showHintGetDialog(int hintnum){
 		CommonData.saveData.numHint += hintnum;
         CommonData.Save();
-		string msg  = string.Format(Singleton<LocalizationManager>.Instance.GetText("hintget_dialog_text"),hintnum);
-		string title = Singleton<LocalizationManager>.Instance.GetText("hintget_dialog_title");
-        string btn = Singleton<LocalizationManager>.Instance.GetText("hintget_dialog_button_ok");
+		string msg  = string.Format(LocalizationManager.Instance.GetText("hintget_dialog_text"),hintnum);
+		string title = LocalizationManager.Instance.GetText("hintget_dialog_title");
+        string btn = LocalizationManager.Instance.GetText("hintget_dialog_button_ok");
 
 		StartCoroutine(showDialogTemplate( title, msg, btn ) );
 
@@ -200,14 +200,14 @@ public class ShopController : MonoBehaviour {
     public void showAdRemoveDialog(){
         string title;
         if(CommonData.isAdremove){
-            title = Singleton<LocalizationManager>.Instance.GetText("adblkbuy_dialog_title");
+            title = LocalizationManager.Instance.GetText("adblkbuy_dialog_title");
         }else if(CommonData.isRestore){
-            title = Singleton<LocalizationManager>.Instance.GetText("restore_dialog_title");
+            title = LocalizationManager.Instance.GetText("restore_dialog_title");
         }else{
             return;
         }
-		string msg  = Singleton<LocalizationManager>.Instance.GetText("adblkbuy_dialog_text");
-        string btn = Singleton<LocalizationManager>.Instance.GetText("adblkbuy_dialog_button_ok");
+		string msg  = LocalizationManager.Instance.GetText("adblkbuy_dialog_text");
+        string btn = LocalizationManager.Instance.GetText("adblkbuy_dialog_button_ok");
         
         StartCoroutine(showDialogTemplate( title, msg, btn ) );
     }

@@ -246,7 +246,7 @@ public class PlayTests : FlowTest
     public void TutorialStagesGuideByThemselvesForFree()
     {
         OpenStage(0, 1);
-        Assert.Equal(Singleton<LocalizationManager>.Instance.GetText("tutorial_dialog_text1"), Text("Canvas/TutorialMessage/Text"));
+        Assert.Equal(LocalizationManager.Instance.GetText("tutorial_dialog_text1"), Text("Canvas/TutorialMessage/Text"));
         Assert.True(Active("Canvas/TutorialMessage"));
         FollowHand();
         FollowHand();

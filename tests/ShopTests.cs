@@ -42,7 +42,7 @@ public class ShopTests : FlowTest
 
     static string Localized(string key)
     {
-        return Singleton<LocalizationManager>.Instance.GetText(key);
+        return LocalizationManager.Instance.GetText(key);
     }
 
     [Fact] // 13
