@@ -263,7 +263,7 @@ public class GameSceneController : MonoBehaviour {
 					initialColorIdx = i;
 				}
 				colorButton[i].transform.localPosition = new Vector2( 
-					startX + (ConstantValue.COLORBUTTON_INDENT*(float)seqNum),
+					startX + (ConstantValue.COLORBUTTON_INDENT*seqNum),
 					30f
 				);
 

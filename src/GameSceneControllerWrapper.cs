@@ -65,7 +65,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
             new AnalyticsParameter(ConstantValue.FBPARAM_DAY,
                 String.Empty + CommonData.day),
             new AnalyticsParameter(ConstantValue.FBPARAM_STAGE,
-                ConstantValue.PACKNAMES[(int)CommonData.saveData.currentPack] + CommonData.saveData.currentStage),
+                ConstantValue.PACKNAMES[CommonData.saveData.currentPack] + CommonData.saveData.currentStage),
         };
         // The stage is logged as the pack's name with the stage number appended, e.g. stage 4 of a
         // pack logs that pack's name followed by 4.
@@ -201,7 +201,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                     if (CommonData.saveData.currentPack != 0 ||
                         CommonData.saveData.currentStage < 0 || CommonData.saveData.currentStage > 3)
                     {
-                        var stage = ConstantValue.PACKNAMES[(int)CommonData.saveData.currentPack] +
+                        var stage = ConstantValue.PACKNAMES[CommonData.saveData.currentPack] +
                                     CommonData.saveData.currentStage;
                         // Logs an ad-click event for this stage if the interstitial takes the
                         // player out of the app; the close callback takes the handler off again.
@@ -352,7 +352,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                 new AnalyticsParameter(ConstantValue.FBPARAM_DAY,
                     String.Empty + CommonData.day),
                 new AnalyticsParameter(ConstantValue.FBPARAM_STAGE,
-                    ConstantValue.PACKNAMES[(int)CommonData.saveData.currentPack] + CommonData.saveData.currentStage),
+                    ConstantValue.PACKNAMES[CommonData.saveData.currentPack] + CommonData.saveData.currentStage),
             };
             AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_USEHINT, param);
         }

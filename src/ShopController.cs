@@ -285,7 +285,7 @@ public class ShopController : MonoBehaviour {
 		Destroy (hintDialog);
 
         //ゲームシーン終了処理
-        var gameSceneController= (GameSceneController)GameObject.Find("GameSceneController")?.GetComponent<GameSceneController>();
+        var gameSceneController= GameObject.Find("GameSceneController")?.GetComponent<GameSceneController>();
         if(gameSceneController!=null){
 
             if(!CommonData.saveData.adRemoved){

@@ -25,7 +25,7 @@ public class StageSceneController: MonoBehaviour {
 		packName.GetComponent<Text> ().text = ConstantValue.PACKNAMES[CommonData.saveData.currentPack];
 
 	    for(int i=0; i<ConstantValue.NUM_STAGE; i++){
-            GameObject button_ = (GameObject)Instantiate(stageButton);
+            GameObject button_ = Instantiate(stageButton);
             button_.SetActive(true);
             button_.transform.SetParent( stageButtonBoard.transform );
             button_.transform.localScale = Vector3.one;
