@@ -450,7 +450,7 @@ public class GameSceneController : MonoBehaviour {
 				currentPanelMap.Add( pcon.locationKey, ob );
 
 				if (doAnimation) {
-					if ( GameSceneControllerWrapper.operationStatus == 0 ) {
+					if ( GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.OPENING ) {
 						initialDevideList.Add( pcon.locationKey );
 					}
 					mat[1].EnableKeyword ("_EMISSION");
@@ -526,7 +526,7 @@ public class GameSceneController : MonoBehaviour {
 		if (pconRoot.colorIdx == idxColorArray ) {			
 			yield break;
 		}
-		if ( GameSceneControllerWrapper.operationStatus == 1 ) {
+		if ( GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.TOUCH ) {
 			preHint = false;
 		}
 
@@ -536,8 +536,8 @@ public class GameSceneController : MonoBehaviour {
 
 
 
-		if ( GameSceneControllerWrapper.operationStatus == 1 ||
-			GameSceneControllerWrapper.operationStatus == 3
+		if ( GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.TOUCH ||
+			GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.HINT_2
 		) {
 			historyDevideLists.Add (new List<int>());
 			historyColorMaps.Add (new Dictionary<int, int>());
@@ -614,8 +614,8 @@ public class GameSceneController : MonoBehaviour {
 		Material[] mats = rends [0].materials;
 
 		//人が色塗りしたとき
-		if ( GameSceneControllerWrapper.operationStatus == 1 ||
-		     GameSceneControllerWrapper.operationStatus == 3
+		if ( GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.TOUCH ||
+		     GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.HINT_2
 		) {
 			Dictionary<int, int> historyPConLatest = historyColorMaps[historyColorMaps.Count-1];
 			historyPConLatest[ pcon.locationKey ] = pcon.colorIdx ;
@@ -759,7 +759,7 @@ public class GameSceneController : MonoBehaviour {
 		
 		if ( stepCount > 0 ) {
 			if(preHint == false){
-				GameSceneControllerWrapper.operationStatus = 2;
+				GameSceneControllerWrapper.operationStatus = (int)GameSceneControllerWrapper.OPERATION_STATUS.HINT_1;
 				StartCoroutine(reStart());
 				yield return new WaitForSeconds(1.2f);
 			}else{
@@ -767,7 +767,7 @@ public class GameSceneController : MonoBehaviour {
 			}
 		}
 		preHint = true;
-		GameSceneControllerWrapper.operationStatus = 3;
+		GameSceneControllerWrapper.operationStatus = (int)GameSceneControllerWrapper.OPERATION_STATUS.HINT_2;
 		GameObject touchPanel;
 		GameObject hintTarget;
 		for ( int i = startIdx; i < idxHintArray+1; i++ ) {
@@ -887,8 +887,8 @@ public class GameSceneController : MonoBehaviour {
 				if( counterPCon.colorIdx != idxColor || prePCon.colorIdx != idxColor ) {
 					yield break;
 				} else {
-					if ( GameSceneControllerWrapper.operationStatus == 1 ||
-				     	GameSceneControllerWrapper.operationStatus == 3
+					if ( GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.TOUCH ||
+				     	GameSceneControllerWrapper.operationStatus == (int)GameSceneControllerWrapper.OPERATION_STATUS.HINT_2
 					) {
 						List<int> historyDevideLatest = historyDevideLists[stepCount-1];
 						historyDevideLatest.Add( key );
