@@ -266,13 +266,6 @@ public class GameSceneController : MonoBehaviour {
 					startX + (ConstantValue.COLORBUTTON_INDENT*seqNum),
 					30f
 				);
-
-				float r = colorArray[i].r * 255.0f;
-				float g = colorArray[i].g * 255.0f;
-				float b = colorArray[i].b * 255.0f;
-				int col_r = (int) r;
-				int col_g = (int) g;
-				int col_b = (int) b;
 			}
 		}
 				
@@ -568,7 +561,6 @@ public class GameSceneController : MonoBehaviour {
 			GameObject eachPanelObject = queue.Dequeue ();
 			
 			PanelController pcon = eachPanelObject.GetComponentInChildren<PanelController>();
-			int key = pcon.locationKey;
 			
 			StartCoroutine( reverseEachPanel( eachPanelObject, idxReversingColor ) );
 			

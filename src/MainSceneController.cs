@@ -77,11 +77,6 @@ public class MainSceneController : MonoBehaviour
         btnShop.transform.localPosition = new Vector3(150, btnShop.transform.localPosition.y, btnShop.transform.localPosition.z);
 
 
-        float sw1 = UnityEngine.Screen.currentResolution.width;
-        float sh1 = UnityEngine.Screen.currentResolution.height;
-        float sw2 = UnityEngine.Screen.width;
-        float sh2 = UnityEngine.Screen.height;
-       
         if (!CommonData.saveData.adRemoved)
         {
             AdManager.Instance.SetBannerAdPosition(AdCategory.banner, BannerAdPosition.Bottom);
@@ -101,9 +96,6 @@ public class MainSceneController : MonoBehaviour
         {
             AdManager.Instance.HideBannerAd(AdCategory.banner);
         }
-
-        int width = 18;
-        int height = 24;
 
         FourPanels = new GameObject[5];
 
@@ -129,8 +121,7 @@ public class MainSceneController : MonoBehaviour
 
             foreach (var kvPair in tmpPanelMap)
             {
-                GameObject key = tmpPanelMap[kvPair.Key];
-                Destroy(key);
+                Destroy(kvPair.Value);
             }
             tmpPanelMap.Clear();
             yield return new WaitForSeconds(2f);
@@ -215,7 +206,6 @@ public class MainSceneController : MonoBehaviour
         {
             for (int j = 0; j < ConstantValue.GAMEBOARD_COL; j++)
             {
-                int elemType = 0;
                 int elemIndexA = 0;
                 int elemIndexB = 0;
 
@@ -234,73 +224,52 @@ public class MainSceneController : MonoBehaviour
     private void loadPanel(bool doAnimation, int x, int y, int panelType, int idxColorA, int idxColorB)
     {
 
-        int k = 0;
-        int l = 0;
-        int m = 0;
-        float[,] angles = new float[1, 1];
-        float[,] angles2 = new float[1, 1];
-        float[,] angles3 = new float[1, 1];
-
-        k = getCornerType(x, y);
+        int modelType = 0;
+        int counterModelType = 0;
+        float[,] rotChild = new float[1, 1];
+        float[,] rotFront = new float[1, 1];
+        float[,] rotBack = new float[1, 1];
 
         switch (panelType)
         {
             case 1:
 
-                float[,] rotFront1;
-                rotFront1 = new float[,] { { 0, 0, -90f }, { 90f, 0, 0 } };
-                angles2 = rotFront1;
-                l = 5;
+                rotFront = new float[,] { { 0, 0, -90f }, { 90f, 0, 0 } };
+                modelType = 5;
 
-                float[,] rotBack1;
-                rotBack1 = new float[,] { { 0, 0, 90f }, { 90f, 0, 0 } };
-                angles3 = rotBack1;
-                m = 5;
+                rotBack = new float[,] { { 0, 0, 90f }, { 90f, 0, 0 } };
+                counterModelType = 5;
 
                 break;
             case 2:
-                float[,] rotFront2;
-                rotFront2 = new float[,] { { 90f, 0, 0 } };
-                angles2 = rotFront2;
-                l = 5;
+                rotFront = new float[,] { { 90f, 0, 0 } };
+                modelType = 5;
 
-                float[,] rotBack2;
-                rotBack2 = new float[,] { { 0, 180f, 0 }, { -90f, 0, 0 } };
-                angles3 = rotBack2;
-                m = 5;
+                rotBack = new float[,] { { 0, 180f, 0 }, { -90f, 0, 0 } };
+                counterModelType = 5;
                 break;
 
             case 3:
 
-                float[,] rotFront3;
-                rotFront3 = new float[,] { { 0, 0, 90f }, { 90f, 0, 0 } };
-                angles2 = rotFront3;
-                l = 5;
+                rotFront = new float[,] { { 0, 0, 90f }, { 90f, 0, 0 } };
+                modelType = 5;
 
-                float[,] rotBack3;
-                rotBack3 = new float[,] { { 0, 0, -90f }, { 90f, 0, 0 } };
-                angles3 = rotBack3;
-                m = 5;
+                rotBack = new float[,] { { 0, 0, -90f }, { 90f, 0, 0 } };
+                counterModelType = 5;
 
                 break;
             case 4:
 
-                float[,] rotFront4;
-                rotFront4 = new float[,] { { 0, 180f, 0 }, { -90f, 0, 0 } };
-                angles2 = rotFront4;
-                l = 5;
+                rotFront = new float[,] { { 0, 180f, 0 }, { -90f, 0, 0 } };
+                modelType = 5;
 
-                float[,] rotBack4;
-                rotBack4 = new float[,] { { 90f, 0, 0 } };
-                angles3 = rotBack4;
-                m = 5;
+                rotBack = new float[,] { { 90f, 0, 0 } };
+                counterModelType = 5;
                 break;
 
             case 5:
-                float[,] rotFront5;
-                rotFront5 = new float[,] { { 90f, 0, 0 } };
-                angles2 = rotFront5;
-                l = 0;
+                rotFront = new float[,] { { 90f, 0, 0 } };
+                modelType = 0;
 
                 break;
             default:
@@ -310,13 +279,13 @@ public class MainSceneController : MonoBehaviour
 
         if (panelType == 5)
         {
-            StartCoroutine(loadPanelObject(doAnimation, l, panelType, x, y, idxColorA, angles2, angles));
+            StartCoroutine(loadPanelObject(doAnimation, modelType, panelType, x, y, idxColorA, rotFront, rotChild));
 
         }
         else
         {
-            StartCoroutine(loadPanelObject(doAnimation, l, panelType, x, y, idxColorA, angles2, angles));
-            StartCoroutine(loadPanelObject(doAnimation, m, PanelController.getCounterPanelType(panelType), x, y, idxColorB, angles3, angles));
+            StartCoroutine(loadPanelObject(doAnimation, modelType, panelType, x, y, idxColorA, rotFront, rotChild));
+            StartCoroutine(loadPanelObject(doAnimation, counterModelType, PanelController.getCounterPanelType(panelType), x, y, idxColorB, rotBack, rotChild));
 
         }
 
@@ -326,22 +295,12 @@ public class MainSceneController : MonoBehaviour
     private void loadPanelSide(bool doAnimation, int x, int y, int idxColorA, int idxColorB)
     {
 
-        int k = 0;
-        int l = 0;
-        int m = 0;
-        float[,] angles = new float[1, 1];
-        float[,] angles2 = new float[1, 1];
-        float[,] angles3 = new float[1, 1];
+        int modelType = 0;
+        float[,] rotChild = new float[1, 1];
+        float[,] rotSide = new float[,] { { 90f, 0, 0 } };
 
-        k = getCornerType(x, y);
-
-        float[,] rotSide;
-        rotSide = new float[,] { { 90f, 0, 0 } };
-        angles2 = rotSide;
-        l = 0;
-
-        StartCoroutine(loadPanelObjectSide(1, doAnimation, l, x, y, idxColorA, angles2, angles));
-        StartCoroutine(loadPanelObjectSide(2, doAnimation, l, x, y, idxColorA, angles2, angles));
+        StartCoroutine(loadPanelObjectSide(1, doAnimation, modelType, x, y, idxColorA, rotSide, rotChild));
+        StartCoroutine(loadPanelObjectSide(2, doAnimation, modelType, x, y, idxColorA, rotSide, rotChild));
 
 
     }
@@ -351,7 +310,6 @@ public class MainSceneController : MonoBehaviour
         GameObject go = Instantiate(panel[modelType + CommonData.animetionType]);
 
         go.transform.SetParent(GameBoard.transform);
-        BoxCollider collider = go.GetComponentInChildren<BoxCollider>();
 
         go.transform.localScale = new Vector3(ConstantValue.PANEL_SCALE, ConstantValue.PANEL_SCALE, ConstantValue.PANEL_SCALE);
 
@@ -437,7 +395,6 @@ public class MainSceneController : MonoBehaviour
         GameObject go = Instantiate(panel[modelType + CommonData.animetionType]);
 
         go.transform.SetParent(GameBoard.transform);
-        BoxCollider collider = go.GetComponentInChildren<BoxCollider>();
 
         go.transform.localScale = new Vector3(ConstantValue.PANEL_SCALE, ConstantValue.PANEL_SCALE, ConstantValue.PANEL_SCALE);
 
