@@ -210,7 +210,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                             .OnAdLeavingApplication += clicked =
                             (x) =>
                             {
-                                var param =
+                                var clickParam =
                                     new[]
                                     {
                                         new AnalyticsParameter(
@@ -220,9 +220,9 @@ public class GameSceneControllerWrapper : MonoBehaviour
                                             ConstantValue.FBPARAM_STAGE, stage),
                                     };
                                 AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADCL_INST_CL,
-                                    param);
+                                    clickParam);
                             };
-                        var param0 =
+                        var param =
                             new[]
                             {
                                 new AnalyticsParameter(ConstantValue.FBPARAM_DAY,
@@ -230,7 +230,7 @@ public class GameSceneControllerWrapper : MonoBehaviour
                                 new AnalyticsParameter(ConstantValue.FBPARAM_STAGE,
                                     stage),
                             };
-                        AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADSW_INST_CL, param0);
+                        AnalyticsManager.Instance.LogEvent(ConstantValue.FBEVENT_ADSW_INST_CL, param);
                         // Scene loading waits for the close callback, so the return below stops
                         // the scene from also loading straight away. Resetting the timer on close
                         // starts the next 2-minute wait.
